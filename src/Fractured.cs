@@ -84,8 +84,8 @@ public class Fractured : MonoBehaviour
             shit.GetComponent<FlyAway>().angle = new Vector3(Random.value, Random.value, Random.value) * 1000;
             // trs keeps the full original index list; each pass drops the next three indices from
             // the front.
-            triangles = trs.GetRange(ctrs, trs.Count - ctrs).ToArray();
             ctrs += 3;
+            triangles = trs.GetRange(ctrs, trs.Count - ctrs).ToArray();
         }
     }
 }

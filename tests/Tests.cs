@@ -109,6 +109,40 @@ public class Tests
     }
 
     [Fact]
+    public void FracturedSendsEachTriangleFlyingOnceAndOffsetsItsFirstVertices()
+    {
+        GameObject triangle = new GameObject("Triangle", true);
+        triangle.AddComponent<MeshFilter>();
+        triangle.AddComponent<FlyAway>();
+        Fractured fractured = Make<Fractured>("Fractured");
+        fractured.transform.position = new Vector3(3, 1, 5);
+        Vector3[] corners = { new Vector3(1, 1, 1), new Vector3(1, -1, -1), new Vector3(-1, 1, -1), new Vector3(-1, -1, 1) };
+        int[] faces = { 0, 1, 2, 0, 3, 1, 0, 2, 3, 1, 3, 2 };
+        Mesh mesh = fractured.gameObject.AddComponent<MeshFilter>().mesh;
+        mesh.vertices = corners;
+        mesh.triangles = faces;
+        fractured.first_n = 2;
+        fractured.value = new Vector3(0, 0.5f, 0);
+        fractured.triangle = triangle;
+        Run(3);
+        Near(corners[1] + fractured.value, mesh.vertices[1]);
+        Near(corners[2], mesh.vertices[2]);
+        Assert.DoesNotContain(Engine.objects, o => o.GetComponent<FlyAway>() != null);
+        fractured.started = true;
+        Run(1);
+        FlyAway[] pieces = Engine.objects.Select(o => o.GetComponent<FlyAway>()).Where(p => p != null).ToArray();
+        Assert.Equal(4, pieces.Length);
+        for (int i = 0; i < faces.Length; i += 3)
+        {
+            Vector3 centre = (corners[faces[i]] + corners[faces[i + 1]] + corners[faces[i + 2]]) / 3;
+            Assert.Contains(pieces, p => Vector3.Distance(p.transform.position, centre + fractured.transform.position) < 1e-3f
+                && Vector3.Distance(p.direction, centre) < 1e-3f);
+        }
+        Run(1);
+        Assert.Empty(mesh.triangles);
+    }
+
+    [Fact]
     public void WebLinesEndWithinRangeAndStopWhileRestartIsSet()
     {
         FracturedLines web = Make<FracturedLines>("Web");
