@@ -43,7 +43,7 @@ namespace UnityEngine
         }
 
         // What is instantiated during a frame starts on the next one. An exception from a script is
-        // printed and the frame goes on.
+        // printed and the frame goes on. Times due are met with 1e-4 s of slack for float rounding.
         public static void Frame()
         {
             Time.frameCount++;

@@ -42,8 +42,8 @@ namespace UnityEngine
             foreach (GameObject o in Engine.objects.Where(o => (layerMask >> o.layer & 1) == 1))
             {
                 Collider collider = o.GetComponent<Collider>();
-                MeshFilter filter = o.GetComponent<MeshFilter>();
                 if (collider == null) continue;
+                MeshFilter filter = o.GetComponent<MeshFilter>();
                 Vector3[] points = filter != null && filter.mesh.vertices.Length > 0 ? filter.mesh.vertices : cube;
                 float[] at = Axes(o.transform.position), scale = Axes(o.transform.localScale);
                 float[] low = { float.MaxValue, float.MaxValue, float.MaxValue }, high = { float.MinValue, float.MinValue, float.MinValue };
