@@ -43,8 +43,8 @@ namespace UnityEngine
             {
                 Collider collider = o.GetComponent<Collider>();
                 if (collider == null) continue;
-                MeshFilter filter = o.GetComponent<MeshFilter>();
-                Vector3[] points = filter != null && filter.mesh.vertices.Length > 0 ? filter.mesh.vertices : cube;
+                Vector3[] points = o.GetComponent<MeshFilter>()?.mesh.vertices;
+                if (points == null || points.Length == 0) points = cube;
                 float[] at = Axes(o.transform.position), scale = Axes(o.transform.localScale);
                 float[] low = { float.MaxValue, float.MaxValue, float.MaxValue }, high = { float.MinValue, float.MinValue, float.MinValue };
                 foreach (Vector3 point in points)
