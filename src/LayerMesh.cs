@@ -33,7 +33,9 @@ public class LayerMesh : MonoBehaviour
     
     public Mesh GenerateMesh()
     {
-        mesh = new Mesh();
+        // The one mesh is kept and refilled each frame, so none is left behind.
+        if (mesh == null) mesh = new Mesh();
+        mesh.Clear();
         List<Vector3> vecs = new List<Vector3>();
         List<int> tris = new List<int>();
 

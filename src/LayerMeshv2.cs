@@ -30,7 +30,9 @@ public class LayerMeshv2 : MonoBehaviour
     }
     public Mesh GenerateMesh()
     {
-        mesh = new Mesh();
+        // The one mesh is kept and refilled each frame, so none is left behind.
+        if (mesh == null) mesh = new Mesh();
+        mesh.Clear();
         List<Vector3> vecs = new List<Vector3>();
         List<int> tris = new List<int>();
         for (int i = 0; i < pieces; i++)

@@ -133,6 +133,11 @@ namespace UnityEngine
         // Both are copied on the way in and out, as in the engine.
         public Vector3[] vertices { get => (Vector3[])points.Clone(); set => points = (Vector3[])value.Clone(); }
         public int[] triangles { get => (int[])indices.Clone(); set => indices = (int[])value.Clone(); }
+        public void Clear()
+        {
+            points = new Vector3[0];
+            indices = new int[0];
+        }
         // No renderer reads normals here, so there are none to work out.
         public void RecalculateNormals() { }
     }
