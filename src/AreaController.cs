@@ -37,6 +37,8 @@ public class AreaController : MonoBehaviour
             for(int i = 0; i < hits.Length; i++)
             {
                 GameObject obj = hits[i].transform.gameObject;
+                // An object with several colliders is hit once per collider; it is taken once.
+                if (temp.ContainsKey(obj)) continue;
                 if (!objects.ContainsKey(obj))
                 {
                     // Stores the scale seen on first contact; later frames carry that first value
@@ -51,9 +53,9 @@ public class AreaController : MonoBehaviour
                 // Normalised distance: with radius 1, Radius 5 and a unit cube, a piece 3 away
                 // gives (3-1)/(5-1+1) = 0.4. The 0.001 floor keeps the target off zero.
                 float dist = Mathf.Clamp((Vector3.Distance(hits[i].transform.position, gameObject.transform.position) - radius)
-                    / (Radius - radius + Mathf.Max(new float[] { obj.transform.localScale.x,
-                        obj.transform.localScale.y,
-                        obj.transform.localScale.z})), 0.001f, 1);
+                    / (Radius - radius + Mathf.Max(new float[] { temp[obj].x,
+                        temp[obj].y,
+                        temp[obj].z})), 0.001f, 1);
                 if (destination.ContainsKey(obj))
                 {
                     destination[obj] = dist;
@@ -122,7 +124,7 @@ public class AreaController : MonoBehaviour
             if (target != destination[obj])
             {
                 target = destination[obj];
-                speed = (target - current) / 50;
+                speed = (target - current) * spd / 50;
             }
             current += speed;
             if (speed > 0)

@@ -91,6 +91,13 @@ public class Tests
         Near(new Vector3(1, 1, 1), floor.transform.localScale);
         Near(Vector3.zero, floor.transform.localPosition);
         Assert.Equal(1, floor.GetComponent<MeshRenderer>().material.color.g, 3);
+        // spd sets the pace after the target changes too: ten times faster, gone down in five steps.
+        area.spd = 10;
+        area.transform.position = new Vector3(2, 0, 0);
+        Run(1);
+        area.transform.position = Vector3.zero;
+        Run(6);
+        Near(new Vector3(0.2f, 0.2f, 0.2f), floor.transform.localScale);
     }
 
     [Fact]
@@ -170,9 +177,12 @@ public class Tests
         sphere.r = 1;
         Run(1);
         Assert.Equal((45, 64 * 3), (filter.mesh.vertices.Length, filter.mesh.triangles.Length));
+        Mesh kept = filter.mesh;
         sphere.segment = true;
         Run(1);
         Assert.Equal((144, 136 * 3), (filter.mesh.vertices.Length, filter.mesh.triangles.Length));
+        // Refilled each frame, not replaced.
+        Assert.Same(kept, filter.mesh);
         sphere.range = 0.1f;
         Run(1);
         Assert.All(filter.mesh.vertices, v => Assert.True(Vector3.Distance(v, Vector3.zero) > 1.05f));
@@ -190,6 +200,9 @@ public class Tests
         int[] triangles = filter.mesh.triangles;
         Assert.Equal(64 * 3, triangles.Length);
         Assert.Equal(triangles.Length, triangles.Distinct().Count());
+        Mesh kept = filter.mesh;
+        Run(1);
+        Assert.Same(kept, filter.mesh);
     }
 
     [Fact]
