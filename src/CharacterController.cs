@@ -21,15 +21,15 @@ public class CharacterController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        var curpos = Camera.main.transform.rotation.eulerAngles + (new Vector3(-Input.mousePosition.y, Input.mousePosition.x, Input.mousePosition.z) - mouseprevpos) / 2;
+        var angles = Camera.main.transform.rotation.eulerAngles + (new Vector3(-Input.mousePosition.y, Input.mousePosition.x, Input.mousePosition.z) - mouseprevpos) / 2;
         if (!cameraoff)
         {
             // Pitch is held to [0,90] or [270,360); anything between is snapped to 90 or 270, so
             // the camera cannot flip over the pole.
             Camera.main.transform.rotation = Quaternion.Euler(
-                        curpos.x > 270 ? curpos :
-                        curpos.x < 90 ? curpos :
-                        curpos.x - 180 > 0 ? new Vector3(270, curpos.y, curpos.z) : new Vector3(90, curpos.y, curpos.z));
+                        angles.x > 270 ? angles :
+                        angles.x < 90 ? angles :
+                        angles.x - 180 > 0 ? new Vector3(270, angles.y, angles.z) : new Vector3(90, angles.y, angles.z));
         }
         mouseprevpos = new Vector3(-Input.mousePosition.y, Input.mousePosition.x, Input.mousePosition.z);
         // Only yaw is used, so W/S/A/D stay horizontal whatever the pitch. Speed is 5 units per

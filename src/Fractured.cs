@@ -10,8 +10,8 @@ public class Fractured : MonoBehaviour
     public Mesh mesh;
     public Vector3[] vertices;
     public int[] triangles;
-    private List<int> trs;
-    private int ctrs;
+    private List<int> originalTriangles;
+    private int removed;
     public GameObject triangle;
 
     public int first_n;
@@ -28,7 +28,7 @@ public class Fractured : MonoBehaviour
             vertices = mesh.vertices;
             triangles = mesh.triangles;
 
-            trs = new List<int>(triangles);
+            originalTriangles = new List<int>(triangles);
         }
          
     }
@@ -38,11 +38,11 @@ public class Fractured : MonoBehaviour
     {
         // Restores the stored mesh every frame, so the offset applied to the first first_n
         // vertices never accumulates.
-        MeshController();
+        RestoreMesh();
         mesh.vertices = ModifyVertices(vertices, first_n, value);
         RemoveNextTriangle();
     }
-    private void MeshController()
+    private void RestoreMesh()
     {
         mesh.vertices = vertices;
         mesh.triangles = triangles;
@@ -69,23 +69,23 @@ public class Fractured : MonoBehaviour
     {
         while(triangles.Length!=0 && started)
         {
-            GameObject shit = Instantiate(triangle);
+            GameObject piece = Instantiate(triangle);
             // Each piece is recentred on its centroid so it spins about its own middle and flies
             // outward from the parent.
-            Vector3[] vrtcs = new Vector3[] { vertices[triangles[0]], vertices[triangles[1]], vertices[triangles[2]] };
-            shit.transform.position = ((vrtcs[0]+vrtcs[1]+vrtcs[2])/3) + gameObject.transform.position;
-            Vector3 delta = shit.transform.position - gameObject.transform.position;
-            vrtcs[0] -= delta;
-            vrtcs[1] -= delta;
-            vrtcs[2] -= delta;
-            shit.GetComponent<MeshFilter>().mesh.vertices = vrtcs;
-            shit.GetComponent<MeshFilter>().mesh.triangles = new int[] { 0, 1, 2};
-            shit.GetComponent<FlyAway>().direction = shit.transform.position - gameObject.transform.position;
-            shit.GetComponent<FlyAway>().angle = new Vector3(Random.value, Random.value, Random.value) * 1000;
-            // trs keeps the full original index list; each pass drops the next three indices from
-            // the front.
-            ctrs += 3;
-            triangles = trs.GetRange(ctrs, trs.Count - ctrs).ToArray();
+            Vector3[] corners = new Vector3[] { vertices[triangles[0]], vertices[triangles[1]], vertices[triangles[2]] };
+            piece.transform.position = ((corners[0]+corners[1]+corners[2])/3) + gameObject.transform.position;
+            Vector3 delta = piece.transform.position - gameObject.transform.position;
+            corners[0] -= delta;
+            corners[1] -= delta;
+            corners[2] -= delta;
+            piece.GetComponent<MeshFilter>().mesh.vertices = corners;
+            piece.GetComponent<MeshFilter>().mesh.triangles = new int[] { 0, 1, 2};
+            piece.GetComponent<FlyAway>().direction = piece.transform.position - gameObject.transform.position;
+            piece.GetComponent<FlyAway>().angle = new Vector3(Random.value, Random.value, Random.value) * 1000;
+            // originalTriangles keeps the full index list; each pass drops the next three indices
+            // from the front.
+            removed += 3;
+            triangles = originalTriangles.GetRange(removed, originalTriangles.Count - removed).ToArray();
         }
     }
 }
