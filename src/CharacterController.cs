@@ -34,7 +34,7 @@ public class CharacterController : MonoBehaviour
         mouseprevpos = new Vector3(-Input.mousePosition.y, Input.mousePosition.x, Input.mousePosition.z);
         // Only yaw is used, so W/S/A/D stay horizontal whatever the pitch. Speed is 5 units per
         // second.
-        float theta = Camera.main.transform.rotation.eulerAngles.y * Mathf.PI / 180;
+        float theta = Camera.main.transform.rotation.eulerAngles.y * Mathf.Deg2Rad;
         if (Input.GetKey(KeyCode.W))
         {
             transform.position += new Vector3(Mathf.Sin(theta), 0, Mathf.Cos(theta)) * Time.deltaTime * 5;
